@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class FadeInOut : MonoBehaviour {
+    private SpriteRenderer sr;
+    private float start;
+    [SerializeField] private float delay = 3, fadeDuration = 2, stayFor = 5;
+
+	void Awake () {
+        sr = GetComponent<SpriteRenderer>();
+        // Starts fully transparent white, so the sprite's own tint is overwritten.
+        sr.color = new Color(1,1,1,0);
+        start = Time.time;
+    }
+	
+	
+	void Update () {
+        // Seconds since Awake; with delay 3, fadeDuration 2, stayFor 5 it fades in over 3–5s,
+        // holds, fades out over 8–10s.
+        float variable = Time.time - start;
+        if (variable < delay)
+        {
+            return;
+        }
+        else
+        {
+            variable -= delay;
+        }
+        
+        if (variable < fadeDuration)
+        {
+            sr.color = new Color(1, 1, 1, variable/fadeDuration);
+        } else if (variable > stayFor && variable < stayFor + fadeDuration)
+        {
+            sr.color = new Color(1, 1, 1, 1-(variable -stayFor) / fadeDuration);
+        } else if (variable > stayFor + fadeDuration)
+        {
+            return;
+        }
+	}
+}

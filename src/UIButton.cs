@@ -1,0 +1,40 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+public class UIButton : MonoBehaviour
+{
+    Button button;
+    Animator animator;
+    [SerializeField]
+    Color startColor;
+    
+    /// <summary>
+    /// Re-read on every enable, and the text colour resets to startColor each time.
+    /// </summary>
+    void OnEnable()
+    {
+        button = GetComponent<Button>();
+        animator = GetComponent<Animator>();
+        GetComponent<Text>().color = startColor;
+    }
+
+    /// <summary>
+    /// Public with BaseEventData parameters, so they can be hooked from event-system triggers.
+    /// </summary>
+    public void OnSelect(BaseEventData eventData)
+    {
+        animator.SetBool("Selected", true);
+        Debug.Log("Selected: " + gameObject);
+    }
+    public void OnDeselect(BaseEventData eventData)
+    {
+        animator.SetBool("Selected", false);
+        Debug.Log("Deselected: " + gameObject);
+    }
+
+    void Show()
+    {
+        animator.SetBool("Hidden", false);
+    }
+}
