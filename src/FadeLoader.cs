@@ -23,6 +23,7 @@ public class FadeLoader : MonoBehaviour
     static float start;
     public static bool isLoading;
     static bool isPreloading;
+    static Coroutine preload;
     static AsyncOperation async;
     public static string activeScene;
 
@@ -69,7 +70,7 @@ public class FadeLoader : MonoBehaviour
         {
             t.Preload(); //Tells everything that links to this scene to load the target scene.
         }
-        if (!isPreloading) { fl.StartCoroutine(PreloadCoroutine()); } //This is the thing that actually loads stuff.
+        if (!isPreloading) { preload = fl.StartCoroutine(PreloadCoroutine()); } //This is the thing that actually loads stuff.
     }
 
     public static void Preload(string scene, int priority) //Queuing up a scene for preload.
@@ -180,8 +181,7 @@ public class FadeLoader : MonoBehaviour
         GameObject.Find(prevScene).SetActive(false);
         NewPlayer.p.disabled = false;
 
-        // StopCoroutine is given a new enumerator here, not the running one.
-        if (isPreloading) { fl.StopCoroutine(PreloadCoroutine()); } //The small delay normally in this coroutine can cause some odd behaviours if left alone.
+        if (isPreloading) { fl.StopCoroutine(preload); isPreloading = false; } //The small delay normally in this coroutine can cause some odd behaviours if left alone.
 
         // Queues neighbours of the newly active scene while the screen fades back in.
         TriggerPreloads(); //Go load something else.
@@ -233,9 +233,10 @@ public class FadeLoader : MonoBehaviour
         Transform canvas = cam.transform.Find("Canvas");
         if (canvas) //This doesn't do anything if the subject camera isn't using UI elements.
         {
-            // Reparenting the children being looped over can skip some, since each move shortens
-            // the canvas's child list.
-            foreach (Transform obj in canvas)
+            // Loops over a copy, since each move shortens the canvas's child list.
+            List<Transform> items = new List<Transform>();
+            foreach (Transform obj in canvas) { items.Add(obj); }
+            foreach (Transform obj in items)
             {
                 borrowedItems.Add(obj);
                 // Keeps world position while moving under the persistent canvas so the UI stays

@@ -781,3 +781,8 @@ public class OldInputHandler : MonoBehaviour
 
     private static float idleTime = -1;
 }
+
+public enum Button { Action, Jump, Attack }
+public enum ButtonState { State, Up, Down }
+public enum Axis { Horizontal, Vertical }
+public enum AxisState { State, Positive, Negative }

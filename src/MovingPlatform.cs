@@ -291,7 +291,7 @@ public class MovingPlatform : Springer {
 	public void SetPlatformPos() {
 		// Leaves the platform alone while it is moving, recently touched, or close to the player,
 		// so a transition never snaps it out from under them.
-		if (releasing || moving || Time.time - lastHit < jumpDelay + 2 && lastHit != 0 || (NewPlayer.p.transform.position - nextPos).sqrMagnitude < 1) {
+		if (releasing || (prevPos - nextPos).sqrMagnitude >= 0.0001f || Time.time - lastHit < jumpDelay + 2 && lastHit != 0 || (NewPlayer.p.transform.position - nextPos).sqrMagnitude < 1) {
 			return;
 		}
 		

@@ -290,8 +290,7 @@ public class PhysicsBase : MonoBehaviour {
 						if (pb) { //if PhysicsBase
 							CollideWith(pb, rh.collider);
 						}
-						// This re-cast leaves out the accumulated push n, unlike the first cast.
-						rh = raycasters[i].Raycast(pos+raycasters[i].mainOrigin, raycasters[i].mainDirection, ignoreLayers); //raycast excluding this mask
+						rh = raycasters[i].Raycast(pos+raycasters[i].mainOrigin + n, raycasters[i].mainDirection, ignoreLayers); //raycast excluding this mask
 						if (rh.collider == null) continue; //if that didn't hit, continue
 					} else if (pb && pb != this) {
 						CollideWith(pb, rh.collider);

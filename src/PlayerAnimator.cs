@@ -75,10 +75,10 @@ public class PlayerAnimator : MonoBehaviour {
 		RaycastHit2D rh = Physics2D.Raycast(transform.position, Vector2.down, Mathf.Infinity, groundLayerMask);
 
 		if (pb.OnGround() && !pb.jumping && !PlayerStats.inDialogue && !pb.disabled) {
-			// While sliding, the "Sliding" check sits in the same condition as slippery, so once
-			// Sliding is playing it falls through to the Run/Stand branches.
-			if (pb.step && pb.step.slippery && !sa.AnimationName.Equals("Sliding")) {
-				sa.state.SetAnimation(0, "Sliding", true);
+			if (pb.step && pb.step.slippery) {
+				if (!sa.AnimationName.Equals("Sliding")) {
+					sa.state.SetAnimation(0, "Sliding", true);
+				}
 			} else if (InputHandler.GetAxis(Axis.Horizontal, AxisState.State) != 0) {
 				if (!sa.AnimationName.Equals("Run")) {
 					sa.state.SetAnimation(0, "Run", true);

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class SelectButton : MonoBehaviour
 {
-    public Button button;
+    public UnityEngine.UI.Button button;
     
     /// <summary>
     /// Moves the event-system selection to the assigned button.

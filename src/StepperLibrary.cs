@@ -76,15 +76,13 @@ public class StepperLibrary : MonoBehaviour
         //Instantiate the particlePrefab as part of instance as a child
         List<BoneFollower> followers = new List<BoneFollower>();
         List<GameObject> emitters = new List<GameObject>();
-        // Reads the follower from the prefab, not the clone, so the field values below are written
-        // to the prefab asset.
-        followers.Add(s.particlePrefab.GetComponent<BoneFollower>());
         emitters.Add(Instantiate(s.particlePrefab, NewPlayer.p.transform).gameObject);
+        followers.Add(emitters[0].GetComponent<BoneFollower>());
         emitters[0].name = s.name + " Emitter";
         if (makeSlideEmitter)
         {
-            followers.Add(s.slidePrefab.GetComponent<BoneFollower>());
             emitters.Add(Instantiate(s.slidePrefab, NewPlayer.p.transform).gameObject);
+            followers.Add(emitters[1].GetComponent<BoneFollower>());
             emitters[1].name = s.name + " Slide Emitter";
         }
 

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 public class UIButton : MonoBehaviour
 {
-    Button button;
+    UnityEngine.UI.Button button;
     Animator animator;
     [SerializeField]
     Color startColor;
@@ -14,7 +14,7 @@ public class UIButton : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        button = GetComponent<Button>();
+        button = GetComponent<UnityEngine.UI.Button>();
         animator = GetComponent<Animator>();
         GetComponent<Text>().color = startColor;
     }
