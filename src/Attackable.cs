@@ -12,13 +12,13 @@ public class Attackable : PhysicsBase {
 	private bool invulnerable = false;
 
 	protected override void CollideWith(PhysicsBase pb, Collider2D hit) {
-		if (hit.gameObject.layer == LayerMask.NameToLayer(attackLayer) && !invulnerable) {
+		if (hit.gameObject.layer != LayerMask.NameToLayer(attackLayer)) {
+			base.CollideWith(pb, hit);
+		} else if (!invulnerable) { //while invulnerable, attacks pass without a hit or a push
 			iTimer = Time.time;
 			invulnerable = true;
 			TriggerAttackedCollision(pb);
 			Invoke("Recover", iDuration);
-		} else {
-			base.CollideWith(pb, hit);
 		}
 	}
 
