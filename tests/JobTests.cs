@@ -106,6 +106,11 @@ public class JobTests
         Assert.True(Play.Sound("ice slide").isPlaying);
         Play.Run("spine Slide");
         Assert.InRange(NewPlayer.p.transform.Find("Ice Slide Emitter").GetComponent<ParticleSystem>().emitted, 10, 14);
+        Play.Teleport(-31, 1, 5);
+        Play.Run("jump 1");
+        Assert.True(NewPlayer.p.velocity.y > 1.3f * 14 * 0.02f - 0.05f);
+        Play.Run("wait 10");
+        Assert.Equal("Flip", Play.Anim(0));
     }
 
     [Fact]
@@ -117,6 +122,9 @@ public class JobTests
         Assert.False(npc.activeInHierarchy);
         Assert.True(GameObject.Find("WoodenBox").activeInHierarchy);
         Assert.InRange(CameraMovement.c.transform.position.x, 20.8f, 27.2f);
+        Play.Teleport(-16, 1, 20);
+        Assert.Contains("box=StartBox", Play.Teleport(0, 1, 20));
+        Assert.True(GameObject.Find("IceGroundA").activeInHierarchy);
     }
 
     [Fact]
@@ -132,6 +140,7 @@ public class JobTests
         Assert.Contains("scene=Level1 player=(2.00,1.00) ground=True box=StartBox", Play.Run("left 40", "wait 60"));
         Assert.Equal("Level1Camera", CameraMovement.c.name);
         Assert.Equal(0, FadeLoader.fl.fader.color.a);
+        Assert.Contains("scene=Level1 player=(-4.00,38.00) ground=True box=SecretBox", Play.Teleport(35.5f, 1, 150));
     }
 
     [Fact]
@@ -252,12 +261,16 @@ public class JobTests
         Play.Run("click 640 600", "Horizontal2=1 100");
         Vector2 point = Camera.main.ScreenToWorldPoint(new Vector3(640, 600, 0));
         Assert.True(Vector2.Distance(box.position, point) < 5.2f);
+        Host.SetAxis("Vertical2", -1);
+        Play.Run("wait 1");
+        Assert.Equal(Color.blue, box.GetComponent<SpriteRenderer>().color);
+        Host.SetAxis("Vertical2", 0);
         Play.Run("click 640 600 right", "Horizontal2=1 100");
         Assert.True(Vector2.Distance(box.position, point) > 5.2f);
     }
 
     [Fact]
-    public void OldInput_HoldingStartRestarts_AndEscapeQuits()
+    public void OldInput_RestartsOnHeldStartCtrlSpaceAndIdle_QuitsOnEscape_AndReadsKeys()
     {
         Play.Start();
         FadeLoader first = FadeLoader.fl;
@@ -265,8 +278,17 @@ public class JobTests
         Assert.True(first);
         Play.Run("Start=1 160", "wait 40");
         Assert.False(first);
+        FadeLoader second = FadeLoader.fl;
+        Play.Run("LeftControl+action 2", "wait 40");
+        Assert.False(second);
+        FadeLoader third = FadeLoader.fl;
+        Play.Run("right 5", "wait 5900");
+        Assert.True(third);
+        Play.Run("wait 200", "wait 40");
+        Assert.False(third);
         Assert.Contains("scene=Level1", Play.Run("wait 10"));
-        Assert.True(OldInputHandler.GetRight() == false);
+        Host.SetKey(KeyCode.D, true);
+        Assert.True(OldInputHandler.GetRight() && !OldInputHandler.GetLeft());
         Play.Run("Escape 1");
         Assert.True(Host.quitRequested);
     }

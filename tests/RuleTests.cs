@@ -47,6 +47,22 @@ public class RuleTests
         return loaded;
     }
 
+    // An enemy whose animator has Charge starts its attack from that trigger, and leaps only when the animation calls StartAttack.
+    [Fact]
+    public void ChargerLeapsOnlyFromItsAnimation()
+    {
+        Play.Start();
+        Play.Run("left+jump 25", "wait 50");
+        Play.Teleport(226, 1, 30);
+        EnemyBase charger = Play.Get<EnemyBase>("Charger");
+        Assert.True(charger.isAttacking && charger.anim.GetBool("Charge"));
+        float y = charger.transform.position.y;
+        Play.Run("wait 60");
+        Assert.Equal(y, charger.transform.position.y, 2);
+        Play.Run("send Charger StartAttack", "wait 5");
+        Assert.True(charger.transform.position.y > y + 0.3f);
+    }
+
     // A move longer than the box is checked in steps of half its smaller side, so a fast body stops at a thin wall.
     [Fact]
     public void FastBodyStopsAtAWallThinnerThanItsMove()
