@@ -153,7 +153,8 @@ public class JobTests
         Assert.Equal("Action - PC", InputHandler.interactPrefab.GetComponent<SkeletonAnimator>().initialSkinName);
         Assert.Contains("dialogue=\"Hello there!\"", Play.Run("action 1"));
         Assert.True(PlayerStats.inDialogue);
-        float x = Play.Run("wait 10") == null ? 0 : NewPlayer.p.transform.position.x;
+        Play.Run("wait 10");
+        float x = NewPlayer.p.transform.position.x;
         Play.Run("right 10");
         Assert.Equal(x, NewPlayer.p.transform.position.x);
         Assert.Contains("dialogue=\"The ice is to the west.\"", Play.Run("action 1"));
