@@ -91,10 +91,11 @@ static class Scenes
         New("Flowers", start, 2, .3f, typeof(Animator), typeof(RandomAnimatorSpeed));
         Add<ChangeSortingLayer>(New("Tree", start, 6, 2, typeof(SpriteRenderer)), "sortingLayer", "Foreground", "sortingOrder", 2);
         Add<SetAnimBool>(New("Lamp", start, -9, 3, typeof(Animator)), "whichBool", "Lit", "trueOrFalse", true);
-        GameObject gate = New("Gate", start, 10, 2, typeof(MeshRenderer));
+        GameObject gate = New("Gate", start, 10, 2, typeof(MeshRenderer)), gateBar = New("GateBar", gate, 10, 2);
+        gateBar.SetActive(false);
         Add<AnimatorFunctions>(gate, "audioClip1", Clip("gate 1"), "audioClip2", Clip("gate 2"), "audioClip3", Clip("gate 3"),
             "audioClip4", Clip("gate 4"), "audioClipVariations", new[] { Clip("creak 1"), Clip("creak 2") }, "setToForeground", true,
-            "activateObject", New("GateBar", gate, 10, 2), "particles", New("GateDust", gate, 10, 1, typeof(ParticleSystem)).GetComponent<ParticleSystem>(),
+            "activateObject", gateBar, "particles", New("GateDust", gate, 10, 1, typeof(ParticleSystem)).GetComponent<ParticleSystem>(),
             "emitAmount", 4);
         GameObject mega = New("MegaDoor", start, -10, 1);
         Add<MegaDoorTeleporter>(mega, "targets", new[] { New("MegaDoorLeft", mega, -11, 1).transform, New("MegaDoorRight", mega, -9, 1).transform });

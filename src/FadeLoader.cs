@@ -87,6 +87,9 @@ public class FadeLoader : MonoBehaviour
     {
         isPreloading = true;
         yield return new WaitForEndOfFrame(); //Waits for the end of the frame before loading.
+        // A scene still loading for a stopped preload finishes first, then is bound below rather
+        // than loaded twice.
+        while (async != null && !async.isDone) { yield return null; }
 
         List<string> removeKeys = new List<string>();
         foreach (string k in sceneGOs.Keys)
@@ -103,13 +106,14 @@ public class FadeLoader : MonoBehaviour
         // enumerated.
         for (int i = 0; i < removeKeys.Count; i++) { sceneGOs.Remove(removeKeys[i]); }
 
-            // Loads one scene at a time and waits for each; already loaded scenes are skipped.
-            foreach (string s in loadQueue)
+            // Loads one scene at a time and waits for each; already loaded scenes are skipped. Loops
+            // over a copy, since Preload may change the queue while a scene loads.
+            foreach (string s in loadQueue.ToArray())
         {
             if (!sceneGOs.ContainsKey(s))
             {
                 if (!sceneLinks.ContainsKey(s)) { sceneLinks.Add(s, new List<Transition>()); }
-                async = SceneManager.LoadSceneAsync(s, LoadSceneMode.Additive); //Tells Unity to load the scene.
+                async = GameObject.Find(s) ? async : SceneManager.LoadSceneAsync(s, LoadSceneMode.Additive); //Tells Unity to load the scene.
                 async.allowSceneActivation = true;
                 while (!async.isDone)
                 {
@@ -134,8 +138,8 @@ public class FadeLoader : MonoBehaviour
         fadeOutDuration = fadeOut;
         fadeInDuration = fadeIn;
         // StopAllCoroutines also ends any running preload or fade, so a second Load restarts from
-        // a fresh fade-out.
-        if (isLoading) { fl.StopAllCoroutines(); } //Preloading priority is canceled if the player chooses to go somewhere else.
+        // a fresh fade-out; a stopped preload starts again, as the new target may be in its queue.
+        if (isLoading) { fl.StopAllCoroutines(); if (isPreloading) { preload = fl.StartCoroutine(PreloadCoroutine()); } } //Preloading priority is canceled if the player chooses to go somewhere else.
         fl.StartCoroutine(LoadCoroutine());
     }
 

@@ -86,7 +86,7 @@ public class InputHandler : MonoBehaviour
     /// Keyboard axis values from the last LateUpdate, used to detect an axis first crossing the
     /// deadzone.
     /// </summary>
-    private static Dictionary<Axis, float> prevKeyboardAxes = new Dictionary<Axis, float>();
+    private static Dictionary<Axis, float> prevKeyboardAxes = new Dictionary<Axis, float> { { Axis.Horizontal, 0 }, { Axis.Vertical, 0 } };
 
     private void Start()
     {
@@ -587,8 +587,9 @@ public class OldInputHandler : MonoBehaviour
                 FadeLoader.RestartAll();
             }
         }
-        // Edge state is only recorded with a joystick present; keyboard edges use GetKeyDown.
-        if (Input.GetJoystickNames().Length > 0)
+        // Edge state is only recorded with a named joystick present (an unplugged one may leave an
+        // empty name); keyboard edges use GetKeyDown.
+        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
         {
             lastFrameInputs[0] = Input.GetAxis("A") > 0;
             lastFrameInputs[1] = Input.GetAxis("B") > 0;
@@ -603,7 +604,7 @@ public class OldInputHandler : MonoBehaviour
 
     public static bool GetLeft()
     {
-        if (Input.GetJoystickNames().Length > 0)
+        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
             return Input.GetAxis("Horizontal") < -deadzone;
         else
             return Input.GetKey(KeyCode.A) || Input.GetKey(KeyCode.LeftArrow);
@@ -611,7 +612,7 @@ public class OldInputHandler : MonoBehaviour
 
     public static bool GetRight()
     {
-        if (Input.GetJoystickNames().Length > 0)
+        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
             return Input.GetAxis("Horizontal") > deadzone;
         else
             return Input.GetKey(KeyCode.D) || Input.GetKey(KeyCode.RightArrow);
@@ -619,7 +620,7 @@ public class OldInputHandler : MonoBehaviour
 
     public static bool GetUp()
     {
-        if (Input.GetJoystickNames().Length > 0)
+        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
         {
             // In dialogue, up is pushing the stick up (negative Vertical); otherwise A counts as
             // up.
@@ -633,7 +634,7 @@ public class OldInputHandler : MonoBehaviour
 
     public static bool GetDown()
     {
-        if (Input.GetJoystickNames().Length > 0)
+        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
             return Input.GetAxis("Vertical") > deadzone;
         else
             return Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.DownArrow);
@@ -651,7 +652,7 @@ public class OldInputHandler : MonoBehaviour
 
     public static bool GetUpDown()
     {
-        if (Input.GetJoystickNames().Length > 0)
+        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
         {
             if (PlayerStats.inDialogue)
                 return GetUp() && !lastFrameInputs[4];
@@ -663,7 +664,7 @@ public class OldInputHandler : MonoBehaviour
 
     public static bool GetDownDown()
     {
-        if (Input.GetJoystickNames().Length > 0 && PlayerStats.inDialogue)
+        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty && PlayerStats.inDialogue)
             return GetDown() && !lastFrameInputs[5];
         else
             return Input.GetKeyDown(KeyCode.S) || Input.GetKeyDown(KeyCode.DownArrow);
@@ -685,7 +686,7 @@ public class OldInputHandler : MonoBehaviour
     public static bool GetActionDown()
     {
         bool down = false;
-        if (Input.GetJoystickNames().Length > 0)
+        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
         {
             down = ((Input.GetAxis("B") > 0 && !lastFrameInputs[1]) || (Input.GetAxis("X") > 0 && !lastFrameInputs[2]) || (Input.GetAxis("Y") > 0 && !lastFrameInputs[3]));
             if (PlayerStats.inDialogue)

@@ -146,7 +146,7 @@ public class MovingPlatform : Springer {
 				}
 
                 //Calculatet he remaining time of the delay so the bottom plays out smoothly
-				float delayExtra = NewPlayer.p.velocity.y / (NewPlayer.p.persistentForce.y * -2 * Time.fixedDeltaTime);	// Remaining delay based on player velocity and gravity
+				float delayExtra = NewPlayer.p.velocity.y / NewPlayer.p.persistentForce.y * -2;	// Remaining delay based on player velocity and gravity
 				lastHit = Time.time + delayExtra;
 			}
         //Otherwise, if we're at the bottom, make sure sounds start correctly

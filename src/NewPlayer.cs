@@ -128,6 +128,10 @@ public class NewPlayer : Attackable {
 		GameMaster.frameActivators.Add(p.transform);
 	}
 
+	private void OnDestroy () {
+		FadeLoader.fl.onLoad -= GetBloomPresets;
+	}
+
 	public void GetBloomPresets () {
 
 		bloom = CameraMovement.c.GetComponent<BloomOptimized>();

@@ -120,10 +120,10 @@ public class PhysicsBase : MonoBehaviour {
 		transform.position = nextPosition;
 		if (!kinematic)
 		{
-			// Kinematic bodies ignore pendingVelocity, so impulses never move them.
 			velocity = CalcPhysics(velocity + pendingVelocity); //do physics
 		} else {
-			velocity = CalcPhysics(velocity); //do physics
+			// Only impulses added with ignoreKinematic (god mode) reach a kinematic body's pendingVelocity.
+			velocity = CalcPhysics(velocity + pendingVelocity); //do physics
 		}
 
 		if (velocity.sqrMagnitude < 0.00000001f) velocity = Vector2.zero; //clamp small velocity to 0
@@ -548,11 +548,8 @@ public class Raycaster {
 		} else {
 			lm = mask;
 		}
-		// Ignored layers are subtracted only when all of them are in the mask, so the subtraction
-		// cannot borrow bits.
-		if ((lm & ignoreLayers) == ignoreLayers) {
-			lm -= ignoreLayers;
-		}
+		// Ignored layers are cleared from the mask, whether or not each of them is in it.
+		lm &= ~ignoreLayers;
 		//Filter out Platforms
 		RaycastHit2D[] hits = new RaycastHit2D[0];
 		hits = Physics2D.RaycastAll(origin, dir, distance, lm);

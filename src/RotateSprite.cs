@@ -23,9 +23,8 @@ public class RotateSprite : MonoBehaviour {
             for (int i = 0; i < whichObjects.Count; i++)
             {
                 
-                // The step is scaled by the frame time of the tick frame only, so each tick turns
-                // by speed times one frame's duration, not by the interval.
-                whichObjects[i].transform.Rotate(Vector3.back * Time.deltaTime * speed);
+                // Each tick turns by speed times the interval, whatever the frame rate.
+                whichObjects[i].transform.Rotate(Vector3.back * tickInterval * speed);
             }
             if (tickSound)
             {

@@ -40,7 +40,7 @@ public class Springer : MonoBehaviour
         // A vClamp of 0 means no limit; otherwise velocity changes by at most vClamp per step.
         if(vClamp != 0f) v = Mathf.Clamp(vPlus*detInv, v-vClamp, v+vClamp);
         else v = vPlus*detInv;
-        // Steps again while current is above cMax.
-        if(current > cMax) SpringStep(target, vClamp, cMax);
+        // Steps again while current is above cMax, when the target lies below it.
+        if(current > cMax && target < cMax) SpringStep(target, vClamp, cMax);
     }   
 }

@@ -36,6 +36,7 @@ public class SwordOverlay : MonoBehaviour
         enabled = true;
         fadeOut = false;
         fadedIn = false;
+        hasPlayedSound = false;
         // Both flags stay set for the whole show and are cleared only when the fade-out completes.
         PlayerStats.inDialogue = true;
         overlayActive = true;

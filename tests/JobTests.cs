@@ -172,10 +172,11 @@ public class JobTests
         Play.Run("left 60");
         Assert.NotEqual(0, Play.Sound("chime").panStereo);
         Assert.False(chime.activeSelf);
+        Assert.Null(GameObject.Find("GateBar"));
         Play.Run("send Gate PlaySound1", "send Gate EmitParticles", "send Gate ActivateObject", "wait 10");
         Assert.True(Play.Sound("gate 1").isPlaying);
         Assert.Equal(4, GameObject.Find("GateDust").GetComponent<ParticleSystem>().emitted);
-        Assert.Null(GameObject.Find("GateBar"));
+        Assert.NotNull(GameObject.Find("GateBar"));
         Assert.Equal("Foreground", GameObject.Find("Gate").GetComponent<MeshRenderer>().sortingLayerName);
         Play.Run("send Gate StopAllSounds", "wait 2");
         Assert.False(Play.Sound("gate 1").isPlaying);
@@ -288,6 +289,7 @@ public class JobTests
         Play.Run("wait 200", "wait 40");
         Assert.False(third);
         Assert.Contains("scene=Level1", Play.Run("wait 10"));
+        Host.SetJoystickNames("");
         Host.SetKey(KeyCode.D, true);
         Assert.True(OldInputHandler.GetRight() && !OldInputHandler.GetLeft());
         Play.Run("Escape 1");

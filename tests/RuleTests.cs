@@ -77,6 +77,27 @@ public class RuleTests
         Assert.Equal(1.9f, b.transform.position.x, 3);
     }
 
+    // #13 finds 3 and 9: a kinematic body moves by god-mode impulses alone; an ignored layer is left out of the re-cast
+    // even when another ignored layer is not in the mask.
+    [Fact]
+    public void KinematicBodyTakesGodModeImpulses_AndIgnoredLayersAreCastThrough()
+    {
+        Play.Start();
+        PhysicsBase ghost = Body<PhysicsBase>("Ghost", 0, 20, Mask("Ground"));
+        ghost.kinematic = true;
+        ghost.persistentForce = Vector2.zero;
+        ghost.AddImpulse(new Vector2(.1f, 0));
+        Host.Step(5);
+        Assert.Equal(0f, ghost.transform.position.x);
+        ghost.AddImpulse(new Vector2(.1f, 0), true);
+        Host.Step(5);
+        Assert.True(ghost.transform.position.x > .3f);
+        Solid("Foe", 5, 18, 4, .5f, "Enemy");
+        PhysicsBase faller = Body<PhysicsBase>("Faller", 5, 20, Mask("Ground", "Enemy"), Mask("Enemy", "Swing"));
+        Host.Step(60);
+        Assert.True(faller.transform.position.y < 17);
+    }
+
     // Against a wall (angle 90) gravity turns into the wall within fullStickSlope, blends over stickRange, else pulls down.
     [Theory]
     [InlineData(0, 0, 13.12f)]
@@ -276,7 +297,8 @@ public class RuleTests
         Assert.Equal(-cam.position.x / 10, bush.position.x, 4);
     }
 
-    // Preload inserts a scene at its priority, or appends past the queue's end; each scene loads once, in queue order.
+    // Preload inserts a scene at its priority, or appends past the queue's end; each scene loads once, in queue order,
+    // and a Preload made while a scene loads (#13 find 2) leaves the running preload to go on.
     [Fact]
     public void PreloadQueueFollowsPriority()
     {
@@ -285,6 +307,8 @@ public class RuleTests
         FadeLoader.Preload("B", 0);
         FadeLoader.Preload("C", 1);
         FadeLoader.Preload("B", 9);
+        for (int i = 0; i < 40 && !loaded.Contains("B"); i++) Host.Step();
+        FadeLoader.Preload("A", 0);
         Host.Step(40);
         Assert.Equal(new[] { "Level2", "B", "C", "A" }, loaded);
     }
@@ -321,6 +345,21 @@ public class RuleTests
         Host.Step(30);
         Assert.Contains("Extra4", loaded);
         Assert.False((bool)typeof(FadeLoader).GetField("isPreloading", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+    }
+
+    // #13 find 8: a second Load while the first and a preload run restarts the preload, which binds the scene it was
+    // loading rather than loading it twice.
+    [Fact]
+    public void SecondLoadMidPreloadRestartsThePreload_AndLoadsTheSceneOnce()
+    {
+        List<string> loaded = BootWithExtras();
+        FadeLoader.Load("Level2", new Vector2(192, 1), .5f, .1f);
+        FieldInfo preloading = typeof(FadeLoader).GetField("isPreloading", BindingFlags.NonPublic | BindingFlags.Static);
+        while (!(bool)preloading.GetValue(null)) Host.Step();
+        Host.Step();
+        FadeLoader.Load("Level2", new Vector2(192, 1), 0, .1f);
+        Assert.Contains("scene=Level2", Play.Run("wait 60"));
+        Assert.Equal(new[] { "Level2" }, loaded);
     }
 
     // A named loop fades from volume to target over fadeTime, stops at 0; null clip fades what plays; same clip goes on.
@@ -360,6 +399,9 @@ public class RuleTests
         for (int i = 0; i < 300; i++) free.SpringStep(1);
         Assert.Equal(1f, free.C, 4);
         Assert.Equal(0f, free.V, 4);
+        // #13 find 7: a target above cMax is stepped toward, not recursed on without end.
+        for (int i = 0; i < 300; i++) free.SpringStep(2, 0, 1.5f);
+        Assert.Equal(2f, free.C, 4);
         float prev = 0;
         for (int i = 0; i < 20; i++)
         {
