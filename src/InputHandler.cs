@@ -587,9 +587,8 @@ public class OldInputHandler : MonoBehaviour
                 FadeLoader.RestartAll();
             }
         }
-        // Edge state is only recorded with a named joystick present (an unplugged one may leave an
-        // empty name); keyboard edges use GetKeyDown.
-        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
+        // Edge state is only recorded with a joystick present; keyboard edges use GetKeyDown.
+        if (HasJoystick())
         {
             lastFrameInputs[0] = Input.GetAxis("A") > 0;
             lastFrameInputs[1] = Input.GetAxis("B") > 0;
@@ -602,9 +601,16 @@ public class OldInputHandler : MonoBehaviour
 
 
 
+    // An unplugged joystick may leave an empty name in the list, which counts as none.
+    private static bool HasJoystick()
+    {
+        string[] names = Input.GetJoystickNames();
+        return names.Length > 0 && names[0] != string.Empty;
+    }
+
     public static bool GetLeft()
     {
-        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
+        if (HasJoystick())
             return Input.GetAxis("Horizontal") < -deadzone;
         else
             return Input.GetKey(KeyCode.A) || Input.GetKey(KeyCode.LeftArrow);
@@ -612,7 +618,7 @@ public class OldInputHandler : MonoBehaviour
 
     public static bool GetRight()
     {
-        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
+        if (HasJoystick())
             return Input.GetAxis("Horizontal") > deadzone;
         else
             return Input.GetKey(KeyCode.D) || Input.GetKey(KeyCode.RightArrow);
@@ -620,7 +626,7 @@ public class OldInputHandler : MonoBehaviour
 
     public static bool GetUp()
     {
-        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
+        if (HasJoystick())
         {
             // In dialogue, up is pushing the stick up (negative Vertical); otherwise A counts as
             // up.
@@ -634,7 +640,7 @@ public class OldInputHandler : MonoBehaviour
 
     public static bool GetDown()
     {
-        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
+        if (HasJoystick())
             return Input.GetAxis("Vertical") > deadzone;
         else
             return Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.DownArrow);
@@ -652,7 +658,7 @@ public class OldInputHandler : MonoBehaviour
 
     public static bool GetUpDown()
     {
-        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
+        if (HasJoystick())
         {
             if (PlayerStats.inDialogue)
                 return GetUp() && !lastFrameInputs[4];
@@ -664,7 +670,7 @@ public class OldInputHandler : MonoBehaviour
 
     public static bool GetDownDown()
     {
-        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty && PlayerStats.inDialogue)
+        if (HasJoystick() && PlayerStats.inDialogue)
             return GetDown() && !lastFrameInputs[5];
         else
             return Input.GetKeyDown(KeyCode.S) || Input.GetKeyDown(KeyCode.DownArrow);
@@ -686,7 +692,7 @@ public class OldInputHandler : MonoBehaviour
     public static bool GetActionDown()
     {
         bool down = false;
-        if (Input.GetJoystickNames().Length > 0 && Input.GetJoystickNames()[0] != string.Empty)
+        if (HasJoystick())
         {
             down = ((Input.GetAxis("B") > 0 && !lastFrameInputs[1]) || (Input.GetAxis("X") > 0 && !lastFrameInputs[2]) || (Input.GetAxis("Y") > 0 && !lastFrameInputs[3]));
             if (PlayerStats.inDialogue)

@@ -118,13 +118,8 @@ public class PhysicsBase : MonoBehaviour {
 		nextPendingVelocity = Vector2.zero;
 		// Snaps away any partial visual interpolation made by Update before the physics step.
 		transform.position = nextPosition;
-		if (!kinematic)
-		{
-			velocity = CalcPhysics(velocity + pendingVelocity); //do physics
-		} else {
-			// Only impulses added with ignoreKinematic (god mode) reach a kinematic body's pendingVelocity.
-			velocity = CalcPhysics(velocity + pendingVelocity); //do physics
-		}
+		// Only impulses added with ignoreKinematic (god mode) reach a kinematic body's pendingVelocity.
+		velocity = CalcPhysics(velocity + pendingVelocity); //do physics
 
 		if (velocity.sqrMagnitude < 0.00000001f) velocity = Vector2.zero; //clamp small velocity to 0
 		pendingVelocity = Vector2.zero;
