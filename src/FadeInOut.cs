@@ -16,23 +16,23 @@ public class FadeInOut : MonoBehaviour {
 	void Update () {
         // Seconds since Awake; with delay 3, fadeDuration 2, stayFor 5 it fades in over 3–5s,
         // holds, fades out over 8–10s.
-        float variable = Time.time - start;
-        if (variable < delay)
+        float elapsed = Time.time - start;
+        if (elapsed < delay)
         {
             return;
         }
         else
         {
-            variable -= delay;
+            elapsed -= delay;
         }
         
-        if (variable < fadeDuration)
+        if (elapsed < fadeDuration)
         {
-            sr.color = new Color(1, 1, 1, variable/fadeDuration);
-        } else if (variable > stayFor && variable < stayFor + fadeDuration)
+            sr.color = new Color(1, 1, 1, elapsed/fadeDuration);
+        } else if (elapsed > stayFor && elapsed < stayFor + fadeDuration)
         {
-            sr.color = new Color(1, 1, 1, 1-(variable -stayFor) / fadeDuration);
-        } else if (variable > stayFor + fadeDuration)
+            sr.color = new Color(1, 1, 1, 1-(elapsed -stayFor) / fadeDuration);
+        } else if (elapsed > stayFor + fadeDuration)
         {
             return;
         }

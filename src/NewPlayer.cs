@@ -340,15 +340,15 @@ public class NewPlayer : Attackable {
 			return;
 		}
 		Vector2 normal = ((Vector2)transform.position - (Vector2)pb.transform.position).normalized;
-		Vector2 normalWorms = normal + normalAdjust.normalized + pb.velocity.normalized;
-		normalWorms.Normalize();
+		Vector2 knockbackDir = normal + normalAdjust.normalized + pb.velocity.normalized;
+		knockbackDir.Normalize();
 		// Knockback direction mixes the separation, the contact normal and the attacker's
 		// velocity. Its size is the attacker's speed clamped to 2..12 per fixed step, with at
 		// least 5 upward and at least 8 sideways.
-		Vector2 impulse = normalWorms * Mathf.Clamp(pb.velocity.magnitude, 2 * Time.fixedDeltaTime, 12 * Time.fixedDeltaTime);
+		Vector2 impulse = knockbackDir * Mathf.Clamp(pb.velocity.magnitude, 2 * Time.fixedDeltaTime, 12 * Time.fixedDeltaTime);
 		impulse.y = Mathf.Max(impulse.y, 5 * Time.fixedDeltaTime);
 		if (Mathf.Abs(impulse.x) < 8 * Time.fixedDeltaTime) {
-			impulse.x = 8 * Time.fixedDeltaTime * Mathf.Sign(normalWorms.x);
+			impulse.x = 8 * Time.fixedDeltaTime * Mathf.Sign(knockbackDir.x);
 		}
 		AddImpulse(ModifyForce(impulse, pb), false);
 	}
