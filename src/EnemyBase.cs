@@ -142,7 +142,7 @@ public class EnemyBase : Breakable {
 	/// <param name="go">The current GameObject we are testing</param>
 	private void SetLayer(string layer, GameObject go) {
 		int index = LayerMask.NameToLayer(layer);
-		go.gameObject.layer = index;
+		go.layer = index;
 		for (int i = 0; i < go.transform.childCount; i++) {
 			SetLayer(layer, go.transform.GetChild(i).gameObject);
 		}

@@ -355,7 +355,7 @@ public class InputHandler : MonoBehaviour
         {
             // The gamepad horizontal axis is inverted, so State is negated and Positive/Negative
             // are swapped to keep the same direction as the keyboard.
-            int flip = (int)a == (int)Axis.Horizontal ? -1 : 1;
+            int flip = a == Axis.Horizontal ? -1 : 1;
             if (flip < 0)
             {
                 if (s == AxisState.Positive) s = AxisState.Negative;
@@ -417,7 +417,7 @@ public class InputHandler : MonoBehaviour
         switch (state)
         {
             case AxisState.State:
-                return (float)field.GetValue(currentGamepad);
+                return currentState;
             case AxisState.Positive:
                 return currentState > deadzone && prevState <= deadzone ? 1 : 0;
             case AxisState.Negative:

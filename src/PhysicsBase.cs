@@ -546,8 +546,7 @@ public class Raycaster {
 		// Ignored layers are cleared from the mask, whether or not each of them is in it.
 		lm &= ~ignoreLayers;
 		//Filter out Platforms
-		RaycastHit2D[] hits = new RaycastHit2D[0];
-		hits = Physics2D.RaycastAll(origin, dir, distance, lm);
+		RaycastHit2D[] hits = Physics2D.RaycastAll(origin, dir, distance, lm);
 		for (int i = 0; i < hits.Length; i++) {
 			if (hits[i].collider != null && hits[i].collider.transform != parent) {
 				if (hits[i].collider.gameObject.layer == PlatformLayer) { //is a platform

@@ -9,7 +9,7 @@ public class PlayerAnimator : MonoBehaviour {
 	public float minFallHeight = 2;
 
 	private void Start () {
-		pb = GetComponent < NewPlayer > ();
+		pb = GetComponent<NewPlayer>();
 		sa = GetComponentInChildren<Spine.Unity.SkeletonAnimation>();
 		// The raycast mask covers both Ground and Platform layers.
 		groundLayerMask = (1 << LayerMask.NameToLayer("Ground")) + (1 << LayerMask.NameToLayer("Platform"));
@@ -89,7 +89,7 @@ public class PlayerAnimator : MonoBehaviour {
 				}
 				sa.state.TimeScale = 1f;
 			}
-		} else if (!pb.OnGround() && !pb.disabled && (pb.jumping || !(bool)rh.collider || rh.distance > minFallHeight)) {
+		} else if (!pb.OnGround() && !pb.disabled && (pb.jumping || !rh.collider || rh.distance > minFallHeight)) {
 			if (pb.step && pb.step.slippery) {
 				if (!sa.AnimationName.Equals("Flip")) {
 					sa.state.SetAnimation(0, "Flip", true);

@@ -90,7 +90,7 @@ public class StepperLibrary : MonoBehaviour
         {
             //If it isn't set as a Bone Follower, set it and fill its variables from the character
             if (!followers[i])
-                followers[i] = (BoneFollower)emitters[i].AddComponent(typeof(BoneFollower));
+                followers[i] = emitters[i].AddComponent<BoneFollower>();
             // Emitters track the "Base" bone's position only, without rotation, scale or flip.
             followers[i].skeletonRenderer = NewPlayer.p.transform.Find("Spine GameObject (PeteSkeleton)").GetComponent<SkeletonRenderer>();
             followers[i].boneName = "Base";
