@@ -5,8 +5,7 @@ using UnityEngine.Audio;
 /// <summary>
 /// Plays the game's sounds: one-shots on pooled AudioSources, and sounds kept by name ("loops") that
 /// fade from one volume to another and stop once they fade to 0.
-/// useEffects and ignoreSave are taken as the callers pass them, but what they change can't be read
-/// from the callers, so they are not used.
+/// useEffects and ignoreSave are accepted but not used.
 /// </summary>
 public class AudioPool : MonoBehaviour
 {

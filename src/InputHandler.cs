@@ -22,7 +22,7 @@ public class InputHandler : MonoBehaviour
     public enum ControlType { Xbox, PS4, PC, Switch };
     /// <summary>
     /// Only CheckInputType ever sets Xbox, PS4 or PC, so the Switch branches and bindings are never
-    /// selected by the shown code.
+    /// selected.
     /// </summary>
     public static ControlType control { get; private set; }
 

@@ -4,7 +4,7 @@ using Spine.Unity;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
 
-// One short test a job (DESIGN §8), each played through the example's scenes.
+// One short test a job, each played through the example's scenes.
 public class JobTests
 {
     [Fact]

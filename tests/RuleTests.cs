@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Spine.Unity;
 using Xunit;
 
-// Rules, branches and mends the jobs rest on, each played in the example's game or called on the project's classes.
+// Rules and branches the jobs rest on, each played in the example's game or called on the project's classes.
 public class RuleTests
 {
     class StickyBody : PhysicsBase { public void Stick(float full, float range) { fullStickSlope = full; stickRange = range; } }
@@ -77,7 +77,7 @@ public class RuleTests
         Assert.Equal(1.9f, b.transform.position.x, 3);
     }
 
-    // #13 finds 3 and 9: a kinematic body moves by god-mode impulses alone; an ignored layer is left out of the re-cast
+    // A kinematic body moves by god-mode impulses alone; an ignored layer is left out of the re-cast
     // even when another ignored layer is not in the mask.
     [Fact]
     public void KinematicBodyTakesGodModeImpulses_AndIgnoredLayersAreCastThrough()
@@ -298,7 +298,7 @@ public class RuleTests
     }
 
     // Preload inserts a scene at its priority, or appends past the queue's end; each scene loads once, in queue order,
-    // and a Preload made while a scene loads (#13 find 2) leaves the running preload to go on.
+    // and a Preload made while a scene loads leaves the running preload to go on.
     [Fact]
     public void PreloadQueueFollowsPriority()
     {
@@ -333,7 +333,7 @@ public class RuleTests
         Assert.Equal(afterLoad, chime.enabled);
     }
 
-    // Mend 4: a load that completes while a preload is loading stops that preload and starts a new one that finishes.
+    // A load that completes while a preload is loading stops that preload and starts a new one that finishes.
     [Fact]
     public void LoadCompletingMidPreloadRestartsThePreload()
     {
@@ -347,7 +347,7 @@ public class RuleTests
         Assert.False((bool)typeof(FadeLoader).GetField("isPreloading", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
     }
 
-    // #13 find 8: a second Load while the first and a preload run restarts the preload, which binds the scene it was
+    // A second Load while the first and a preload run restarts the preload, which binds the scene it was
     // loading rather than loading it twice.
     [Fact]
     public void SecondLoadMidPreloadRestartsThePreload_AndLoadsTheSceneOnce()
@@ -399,7 +399,7 @@ public class RuleTests
         for (int i = 0; i < 300; i++) free.SpringStep(1);
         Assert.Equal(1f, free.C, 4);
         Assert.Equal(0f, free.V, 4);
-        // #13 find 7: a target above cMax is stepped toward, not recursed on without end.
+        // A target above cMax is stepped toward, not recursed on without end.
         for (int i = 0; i < 300; i++) free.SpringStep(2, 0, 1.5f);
         Assert.Equal(2f, free.C, 4);
         float prev = 0;
@@ -426,7 +426,7 @@ public class RuleTests
         Assert.Equal(y + 1.25f, Player.y, 2);
     }
 
-    // Mend 7: a platform at rest snaps to its end nearest the player on a screen transition.
+    // A platform at rest snaps to its end nearest the player on a screen transition.
     [Fact]
     public void RestingPlatformSnapsToItsNearestEndOnAScreenTransition()
     {
@@ -453,7 +453,7 @@ public class RuleTests
         Assert.Contains("dialogue=\"East: the fight.\"", Play.Run("right 25"));
     }
 
-    // Mend 2: on ice the Sliding animation stays on every frame, with or without horizontal input.
+    // On ice the Sliding animation stays on every frame, with or without horizontal input.
     [Fact]
     public void OnIceSlidingStaysOnEveryFrame()
     {
@@ -468,7 +468,7 @@ public class RuleTests
         }
     }
 
-    // Mend 3: switching cameras returns every borrowed canvas item and borrows every item of the new camera's canvas.
+    // Switching cameras returns every borrowed canvas item and borrows every item of the new camera's canvas.
     [Fact]
     public void EveryCameraCanvasItemIsBorrowedAndReturned()
     {
@@ -490,7 +490,7 @@ public class RuleTests
         Assert.Equal(0, canvas.childCount);
     }
 
-    // Mend 5: each emitter made for the player follows the "Base" bone; the prefab asset is left alone.
+    // Each emitter made for the player follows the "Base" bone; the prefab asset is left alone.
     [Fact]
     public void StepEmittersFollowTheBaseBone()
     {
@@ -504,7 +504,7 @@ public class RuleTests
         Assert.Null(StepperLibrary.sl.stepperPresets[0].particlePrefab.GetComponent<BoneFollower>().boneName);
     }
 
-    // Mend 6: a body whose ground cast starts inside an enemy (an ignored layer) keeps its height instead of rising.
+    // A body whose ground cast starts inside an enemy (an ignored layer) keeps its height instead of rising.
     [Fact]
     public void BodyInsideAnEnemyKeepsItsHeight()
     {
