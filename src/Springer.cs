@@ -32,9 +32,9 @@ public class Springer : MonoBehaviour
         // fixedDeltaTime.
         float d = 1f+2f*Time.deltaTime*zeta*omega;
         float ooD = Time.fixedDeltaTime*oo;
-        float is2D = Time.fixedDeltaTime*ooD;
-        float detInv = 1f/(d+is2D);
-        float cPlus = d*current+Time.fixedDeltaTime*v+is2D*target;
+        float ooD2 = Time.fixedDeltaTime*ooD;
+        float detInv = 1f/(d+ooD2);
+        float cPlus = d*current+Time.fixedDeltaTime*v+ooD2*target;
         float vPlus = v+ooD*(target-current);
         current = cPlus*detInv;
         // A vClamp of 0 means no limit; otherwise velocity changes by at most vClamp per step.
