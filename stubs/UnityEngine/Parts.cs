@@ -53,18 +53,16 @@ namespace UnityEngine
         public float speed = 1;
         public bool logWarnings = true;
         public AnimatorControllerParameter[] parameters = new AnimatorControllerParameter[0];
-        public string playing; // stand-in: the state last passed to Play
         Dictionary<string, object> values = new Dictionary<string, object>();
 
         public void SetBool(string name, bool value) { values[name] = value; }
         public bool GetBool(string name) { return values.TryGetValue(name, out object v) && (bool)v; }
         public void SetFloat(string name, float value) { values[name] = value; }
-        public float GetFloat(string name) { return values.TryGetValue(name, out object v) ? (float)v : 0; }
         public void SetInteger(string name, int value) { values[name] = value; }
         public int GetInteger(string name) { return values.TryGetValue(name, out object v) ? (int)v : 0; }
         // Reads back as a true bool.
         public void SetTrigger(string name) { values[name] = true; }
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { playing = stateName; }
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
     }
 
     public class Renderer : Component

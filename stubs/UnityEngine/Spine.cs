@@ -16,7 +16,7 @@ namespace Spine
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            return tracks[trackIndex] = new TrackEntry { Animation = new Animation { Name = animationName }, Loop = loop };
+            return tracks[trackIndex] = new TrackEntry { Animation = new Animation { Name = animationName } };
         }
 
         public void ClearTrack(int trackIndex) { tracks.Remove(trackIndex); }
@@ -34,7 +34,6 @@ namespace Spine
     public class TrackEntry
     {
         public Animation Animation;
-        public bool Loop;
     }
 
     public class Animation
