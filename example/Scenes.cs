@@ -10,7 +10,7 @@ using UnityStandardAssets.ImageEffects;
 // The game's scenes, placed in code the way a level designer would place them in the editor.
 // Level1 runs left to right: PlatformBox, IceBox, StartBox, FightBox (ground top at y 0); SecretBox sits above.
 // Level2 lies 200 units to the right. Art and sounds are blank placeholders.
-static class Scenes
+public static class Scenes
 {
     static GameObject player;
     static Transform stepParticles, slideParticles;
@@ -243,7 +243,7 @@ static class Scenes
         return g;
     }
 
-    static GameObject Solid(string name, GameObject parent, float x, float y, float w, float h, string layer = "Default", params Type[] components)
+    public static GameObject Solid(string name, GameObject parent, float x, float y, float w, float h, string layer = "Default", params Type[] components)
     {
         GameObject g = New(name, parent, x, y, components);
         g.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
@@ -265,7 +265,7 @@ static class Scenes
         return c;
     }
 
-    static int Mask(params string[] layers)
+    public static int Mask(params string[] layers)
     {
         int m = 0;
         foreach (string l in layers) m |= 1 << LayerMask.NameToLayer(l);

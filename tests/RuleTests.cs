@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Spine.Unity;
 using Xunit;
+using static Scenes;
 
 // Rules and branches the jobs rest on, each played in the example's game or called on the project's classes.
 public class RuleTests
@@ -12,20 +13,9 @@ public class RuleTests
     class StickyBody : PhysicsBase { public void Stick(float full, float range) { fullStickSlope = full; stickRange = range; } }
     class Spring : Springer { public float C => current; public float V => v; public void Init() { UpdateMath(); } }
 
-    static int Mask(params string[] layers) { return layers.Sum(l => 1 << LayerMask.NameToLayer(l)); }
-
-    static GameObject Solid(string name, float x, float y, float w, float h, string layer)
-    {
-        GameObject g = new GameObject(name);
-        g.transform.position = new Vector3(x, y, 0);
-        g.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
-        g.layer = LayerMask.NameToLayer(layer);
-        return g;
-    }
-
     static T Body<T>(string name, float x, float y, int mask, int ignore = 0) where T : PhysicsBase
     {
-        T b = Solid(name, x, y, 1, 1, "Default").AddComponent<T>();
+        T b = Solid(name, null, x, y, 1, 1).AddComponent<T>();
         b.mask = mask;
         b.ignoreLayers = ignore;
         b.persistentForce = new Vector2(0, -1);
@@ -68,7 +58,7 @@ public class RuleTests
     public void FastBodyStopsAtAWallThinnerThanItsMove()
     {
         Play.Start();
-        Solid("Wall", 2.5f, 20, .2f, 4, "Ground");
+        Solid("Wall", null, 2.5f, 20, .2f, 4, "Ground");
         PhysicsBase b = Body<PhysicsBase>("Bullet", 0, 20, Mask("Ground"));
         b.persistentForce = Vector2.zero;
         b.maxSpeed = 1000;
@@ -92,7 +82,7 @@ public class RuleTests
         ghost.AddImpulse(new Vector2(.1f, 0), true);
         Host.Step(5);
         Assert.True(ghost.transform.position.x > .3f);
-        Solid("Foe", 5, 18, 4, .5f, "Enemy");
+        Solid("Foe", null, 5, 18, 4, .5f, "Enemy");
         PhysicsBase faller = Body<PhysicsBase>("Faller", 5, 20, Mask("Ground", "Enemy"), Mask("Enemy", "Swing"));
         Host.Step(60);
         Assert.True(faller.transform.position.y < 17);
@@ -106,7 +96,7 @@ public class RuleTests
     public void GravityAgainstAWallFollowsTheStickSlopes(float full, float range, float y)
     {
         Play.Start();
-        Solid("Wall", .55f, 20, .2f, 10, "Ground");
+        Solid("Wall", null, .55f, 20, .2f, 10, "Ground");
         StickyBody b = Body<StickyBody>("Climber", 0, 20, Mask("Ground"));
         b.Stick(full, range);
         Host.Step(30);
@@ -231,7 +221,7 @@ public class RuleTests
     public void EnemyTurnsAtTheCameraBoxEdgeAndAtTheGroundsEnd()
     {
         Play.Start();
-        Solid("Bridge", 9, -2, 6, 4, "Ground");
+        Solid("Bridge", null, 9, -2, 6, 4, "Ground");
         NewPlayer.p.disabled = true;
         Play.Teleport(20, 6, 3);
         GameObject.Find("WoodenBox").SetActive(false);
